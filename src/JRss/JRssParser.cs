@@ -1,0 +1,75 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Windows.Documents;
+using System.Xml;
+
+namespace JRss
+{
+    public class JRssParser
+    {
+        public static List<Dictionary<string, string>> ParseRss(string rssText)
+        {
+            List<Dictionary<string, string>> newList=new List<Dictionary<string, string>>();
+
+            var stringReader = new System.IO.StringReader(rssText);
+            XmlDocument xmlDoc = new XmlDocument();
+            xmlDoc.XmlResolver = null;
+            xmlDoc.Load(stringReader);
+
+            foreach (XmlNode xNode in xmlDoc.DocumentElement.ChildNodes)
+            {
+                if (xNode.Name != "channel") continue;
+                foreach (XmlNode xNodeC in xNode.ChildNodes)
+                {
+                    if (xNodeC.Name != "item") continue;
+
+                    var item= xNodeC;
+
+                    XmlNode node1 = item["title"];
+                    XmlNode node2 = item["link"];
+                    XmlElement node3 = item["pubDate"];
+
+                    Dictionary<string, string> newDic=new Dictionary<string, string>();
+                    newDic["Title"] = node1.InnerText;
+                    newDic["Link"] = node2.InnerText;
+                    var date = node3.InnerText;
+                    if (date.Contains(":")) {
+                        date = Regex.Replace(date, @"\:.*?$", "");
+                        date = date.Remove(date.Length - 2, 2);  // Remove last two characters
+                    }
+                    
+
+                    newDic["PubDate"] = date.Trim();
+                    newList.Add(newDic);
+                }
+            }
+
+            return newList;
+        }
+
+        public static string Rss2HTML(string rssText)
+        {
+
+            string html = @"<html><head></head><body>";
+            
+
+            var list=ParseRss(rssText);
+
+            foreach (var item in list)
+            {
+                html += "<div><a class='link' href=\"" + item["Link"] + "\" onclick=\"return !window.open( this.href );\">" + item["Title"] + "</a></div>" +
+                        "<div class='date'>"+item["PubDate"]+" </div>";
+                
+               
+                Regex.Replace(html, "[0-9]:40:59 +0000", "");
+            }
+
+            html +=  @"</body></html>";
+
+            return html;
+        }
+    }
+}
