@@ -135,8 +135,8 @@ namespace LorlaDor
         private void Button_Click_5(object sender, RoutedEventArgs e)
         {
             //uninstall plugin
-            WOWController.DeleteObbeVikDirectoryAndCache(WOWController.PluginType.retail);
-            WOWController.DeleteObbeVikDirectoryAndCache(WOWController.PluginType.classic);
+            WOWController.DeleteTelnovanGuidesDirectoryAndCache(WOWController.PluginType.retail);
+            WOWController.DeleteTelnovanGuidesDirectoryAndCache(WOWController.PluginType.classic);
         }
 
         private void Window_MouseDown_1(object sender, System.Windows.Input.MouseButtonEventArgs e)

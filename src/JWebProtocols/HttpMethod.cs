@@ -1,0 +1,8 @@
+namespace JWebProtocols
+{
+    //request method of JHttp.GetPage, sent as its name
+    public enum HttpMethod
+    {
+        GET
+    }
+}
