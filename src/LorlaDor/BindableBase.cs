@@ -25,7 +25,7 @@ namespace LorlaDor
 
             if (sleepAfterSet_ms > 0)
             {
-                System.Threading.Thread.Sleep(2000);
+                System.Threading.Thread.Sleep(sleepAfterSet_ms);
             }
         }
         public void Set(string propertyName, object value)

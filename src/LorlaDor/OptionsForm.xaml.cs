@@ -75,7 +75,7 @@ namespace LorlaDor
 
         private void CheckMinimizeOnClose_Checked(object sender, RoutedEventArgs e)
         {
-            AppModel.Options.Set("minimizeOnClose_v3", CheckMinimizeOnClose.IsChecked);
+            AppModel.Options.Set("minimizeOnClose", CheckMinimizeOnClose.IsChecked);
         }
 
       

@@ -99,6 +99,7 @@ namespace LorlaDor
             SetBoolOptionToRegistry("autoGuidesUpdate", autoGuidesUpdate);
             SetBoolOptionToRegistry("minimizeOnClose_v3", minimizeOnClose);
             SetBoolOptionToRegistry("darkTheme", darkTheme);
+            SetBoolOptionToRegistry("transparencyEffect", transparencyEffect);
             SetBoolOptionToRegistry("ignoreRetail", ignoreRetail);
             SetBoolOptionToRegistry("ignoreClassic", ignoreClassic);
             SetOptionToRegistry("installPath", installPath);
