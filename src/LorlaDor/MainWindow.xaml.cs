@@ -49,7 +49,8 @@ namespace LorlaDor
             progressProcess.Value = AppModel.State.processProgress;
             progressProcess.Foreground = new SolidColorBrush(JColor.ColorGradient(AppModel.State.processProgress / 100.0));
 
-            AppModel.State.playUpdateButtonMode = AppModel.State.PluginTypeToDownload != WOWController.PluginType.none ? "update" : "play";
+            var pluginType = AppModel.State.PluginTypeToDownload;
+            AppModel.State.playUpdateButtonMode = pluginType != WOWController.PluginType.none ? "update" : "play";
             buttonPlayUpdate.Content = AppModel.State.playUpdateButtonMode == "update" ? "Update" : "Play";
 
             if (AppModel.State.newInstallerVersionAvailable)
@@ -60,9 +61,9 @@ namespace LorlaDor
 
             if (AppModel.Options.autoGuidesUpdate && StateModel.CanInstallPlugin
                 && AppModel.State.status == StateModel.StatusOptions.Idle
-                && AppModel.State.PluginTypeToDownload != WOWController.PluginType.none)
+                && pluginType != WOWController.PluginType.none)
             {
-                WOWController.RunDownloadAndInstallPluginProcess(false, AppModel.State.PluginTypeToDownload);
+                WOWController.RunDownloadAndInstallPluginProcess(false, pluginType);
             }
         }
 
