@@ -94,7 +94,7 @@ namespace LorlaDor
                 JThreading.StartSafeThread(this, () =>
                 {
                     loginHtml = reply;
-                    ShowPanes();
+                    ShowLoginPane();
                 });
             }).Start();
         }
@@ -108,17 +108,20 @@ namespace LorlaDor
                 JThreading.StartSafeThread(this, () =>
                 {
                     newsHtml = html;
-                    ShowPanes();
+                    ShowNewsPane();
                 });
             }).Start();
         }
 
-        //shows the pages with the style of the current theme in their <head></head>
-        private void ShowPanes()
+        //each pane shows its page with the style of the current theme in its <head></head>
+        private void ShowLoginPane()
         {
-            bool dark = AppModel.Options.darkTheme;
-            ShowPage(browserLogin, loginHtml, StaticConfigModel.defaultPartLogin + (dark ? StaticConfigModel.browserLoginDarkCSS : StaticConfigModel.browserLoginLightCSS));
-            ShowPage(browserNews, newsHtml, StaticConfigModel.defaultPartNews + (dark ? StaticConfigModel.browserNewsDarkCSS : StaticConfigModel.browserNewsLightCSS));
+            ShowPage(browserLogin, loginHtml, StaticConfigModel.defaultPartLogin + (AppModel.Options.darkTheme ? StaticConfigModel.browserLoginDarkCSS : StaticConfigModel.browserLoginLightCSS));
+        }
+
+        private void ShowNewsPane()
+        {
+            ShowPage(browserNews, newsHtml, StaticConfigModel.defaultPartNews + (AppModel.Options.darkTheme ? StaticConfigModel.browserNewsDarkCSS : StaticConfigModel.browserNewsLightCSS));
         }
 
         private void ShowPage(WebBrowser browser, string html, string css)
@@ -132,7 +135,8 @@ namespace LorlaDor
         public new void UpdateTheme()
         {
             base.UpdateTheme();
-            ShowPanes();
+            ShowLoginPane();
+            ShowNewsPane();
         }
 
         private void ButtonPlayUpdate_Click(object sender, RoutedEventArgs e)
