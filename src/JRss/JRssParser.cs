@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text.RegularExpressions;
 using System.Windows.Documents;
 using System.Xml;
@@ -33,9 +34,9 @@ namespace JRss
                     XmlElement node3 = item["pubDate"];
 
                     Dictionary<string, string> newDic=new Dictionary<string, string>();
-                    newDic["Title"] = node1.InnerText;
-                    newDic["Link"] = node2.InnerText;
-                    var date = node3.InnerText;
+                    newDic["Title"] = node1?.InnerText ?? "";
+                    newDic["Link"] = node2?.InnerText ?? "";
+                    var date = node3?.InnerText ?? "";
                     if (date.Contains(":")) {
                         date = Regex.Replace(date, @"\:.*?$", "");
                         date = date.Remove(date.Length - 2, 2);  // Remove last two characters
@@ -60,8 +61,8 @@ namespace JRss
 
             foreach (var item in list)
             {
-                html += "<div><a class='link' href=\"" + item["Link"] + "\" onclick=\"return !window.open( this.href );\">" + item["Title"] + "</a></div>" +
-                        "<div class='date'>"+item["PubDate"]+" </div>";
+                html += "<div><a class='link' href=\"" + WebUtility.HtmlEncode(item["Link"]) + "\" onclick=\"return !window.open( this.href );\">" + WebUtility.HtmlEncode(item["Title"]) + "</a></div>" +
+                        "<div class='date'>"+WebUtility.HtmlEncode(item["PubDate"])+" </div>";
                 
                
                 Regex.Replace(html, "[0-9]:40:59 +0000", "");
