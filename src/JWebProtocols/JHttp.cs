@@ -203,7 +203,8 @@ namespace JWebProtocols
                     int pos = htmlDoc.IndexOf("charset=");
                     if (pos != -1)
                     {
-                        int ppos = htmlDoc.IndexOf('"', pos);
+                        if (pos + 8 < htmlDoc.Length && htmlDoc[pos + 8] == '"') pos++;  //charset="utf-8": read past the quote that opens the value
+                        int ppos = htmlDoc.IndexOf('"', pos + 8);
                         if (ppos != -1) {
                             int npos = pos + 8;
                             charSet = htmlDoc.Substring(npos, ppos - npos + 1);

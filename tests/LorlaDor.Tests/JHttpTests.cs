@@ -54,9 +54,11 @@ namespace LorlaDor.Tests
             var page = "<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\"></head><body>Zażółć</body></html>";
             using (var fromHeader = new LoopbackServer(c => Respond(c, "text/plain; charset=iso-8859-1", latin1)))
             using (var fromPage = new LoopbackServer(c => Respond(c, "text/html", Encoding.UTF8.GetBytes(page))))
+            using (var quoted = new LoopbackServer(c => Respond(c, "text/html", Encoding.UTF8.GetBytes(page.Replace("http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\"", "charset=\"utf-8\"")))))
             {
                 Assert.Equal("Café", JHttp.GetPage(fromHeader.Url).Value1);
                 Assert.Contains("Zażółć", JHttp.GetPage(fromPage.Url).Value1);
+                Assert.Contains("Zażółć", JHttp.GetPage(quoted.Url).Value1);
             }
         }
 
