@@ -1,4 +1,7 @@
 using Microsoft.Win32;
+using System;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace LorlaDor
 {
@@ -61,6 +64,14 @@ namespace LorlaDor
             launcherPath = GetOptionFromRegistry("launchPath", "");
             userLogin = GetOptionFromRegistry("user", "");
             userPassword = GetOptionFromRegistry("pass", "") ;
+            try
+            {
+                userPassword = Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(userPassword), null, DataProtectionScope.CurrentUser));
+            }
+            catch (Exception)
+            {
+                //a password saved before it was encrypted is read as it is
+            }
 
             SetOptionToRegistry("firstTime", "0");
         }
@@ -106,7 +117,7 @@ namespace LorlaDor
             SetOptionToRegistry("installPathWoWClassic", installPathWoWClassic);
             SetOptionToRegistry("launchPath", launcherPath);
             SetOptionToRegistry("user", userLogin);
-            SetOptionToRegistry("pass", userPassword);
+            SetOptionToRegistry("pass", Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(userPassword), null, DataProtectionScope.CurrentUser)));
         }
 
         

@@ -339,6 +339,7 @@ namespace LorlaDor
                             System.Windows.MessageBox.Show("Cannot extract files. Please try again or restart your PC.");
                         }
                     }
+                    zf.Dispose();
                    
                     AppModel.State.Set("currentVersion", currentVersion(PluginType.retail));
                     AppModel.State.Set("newestVersion", getNewVersion());
