@@ -56,7 +56,7 @@ namespace JWebProtocols
             return result;
         }
 
-        public delegate void UploadProgress(double progressPercentagee);
+        public delegate void UploadProgress(double progressPercentage);
         public static Result<bool, WebClient> DownloadFileAsync(string url, UploadProgress onProgress, UploadValuesCompletedEventHandler onCompleted, string savePath)
         {
             return DownloadFileAsync(url,onProgress, onCompleted, savePath, new System.Collections.Specialized.NameValueCollection());

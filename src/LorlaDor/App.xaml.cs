@@ -22,7 +22,7 @@ namespace LorlaDor
             AppModel.mainWindow.Show();
             AppModel.mainWindow.RefreshLoginInfo();
             AppModel.mainWindow.RefreshNews();
-            AppModel.mainWindow.CheckForInstalerAndPluginUpdates();
+            AppModel.mainWindow.CheckForInstallerAndPluginUpdates();
         }
     }
 }

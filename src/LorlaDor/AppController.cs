@@ -24,25 +24,25 @@ namespace LorlaDor
                 {
                     if (type == "installer")
                     {
-                        return StateModel.clearVersison(arr[1].Trim());
+                        return StateModel.clearVersion(arr[1].Trim());
                     }
                     else
                         if (type == "plugin")
                         {
-                            return StateModel.clearVersison(arr[2].Trim());
+                            return StateModel.clearVersion(arr[2].Trim());
                         }
                         else
                             if (type == "pluginClassic")
                             {
-                                return StateModel.clearVersison(arr[3].Trim());
+                                return StateModel.clearVersion(arr[3].Trim());
                             }
                 }
-                return StateModel.clearVersison(txt);
+                return StateModel.clearVersion(txt);
             }
             else
             {
                 AppModel.State.Set("online", false);
-                return StateModel.clearVersison(defaultValue);
+                return StateModel.clearVersion(defaultValue);
             }
         }
 
@@ -60,7 +60,7 @@ namespace LorlaDor
                 AppModel.Options.Set("installPathWoWClassic", classicPath);
             }
 
-            var launcherPath = WOWController.DetectLauncherPathlPath();
+            var launcherPath = WOWController.DetectLauncherPath();
             AppModel.Options.Set("launcherPath", launcherPath);
         }
     }

@@ -77,9 +77,9 @@ namespace LorlaDor
             progressProcess.Value = 0;
 
             var currentProcessLocation = new FileInfo(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
-            var currentWorkinDir = currentProcessLocation.Directory.FullName;
+            var currentWorkingDir = currentProcessLocation.Directory.FullName;
             this.installerVersion = this.installerVersion.Replace("v", "");
-            newInstallatorFileName = currentWorkinDir.Trim('\\') + "\\TelnovanGuides_" + this.installerVersion + ".exe";
+            newInstallatorFileName = currentWorkingDir.Trim('\\') + "\\TelnovanGuides_" + this.installerVersion + ".exe";
             
             var response=JHttp.DownloadFileAsync("https://download.example/TelnovanGuides_"+ this.installerVersion+".exe", OnProgress, OnCompleted, this.newInstallatorFileName);
 

@@ -24,11 +24,11 @@ namespace LorlaDor
                 {
                     System.Threading.Thread.Sleep(1000);
 
-                    var newInstallerVersin = getNewInstallerVersion().Replace("v","");
-                    if (newInstallerVersin != "0.0.0" &&
-                        newInstallerVersin != AppModel.StaticConfig.INSTALLER_VERSION && StateModel.CanInstallInstaller)
+                    var newInstallerVersion = getNewInstallerVersion().Replace("v","");
+                    if (newInstallerVersion != "0.0.0" &&
+                        newInstallerVersion != AppModel.StaticConfig.INSTALLER_VERSION && StateModel.CanInstallInstaller)
                     {                        
-                        AppModel.State.Set("newestInstallerVersion", newInstallerVersin);
+                        AppModel.State.Set("newestInstallerVersion", newInstallerVersion);
                         AppModel.State.newInstallerVersionAvailable = true;
                         AppModel.State.status = StateModel.StatusOptions.Idle;
                     }

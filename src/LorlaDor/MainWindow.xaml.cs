@@ -36,7 +36,7 @@ namespace LorlaDor
             pictureBottom.Source = new BitmapImage(new Uri(AppModel.StaticConfig.bottomPictureImage));
 
             timerGeneral.Tick += TimerGeneral_Tick;
-            timerPluginAndInstallerUpdates.Tick += (sender, e) => CheckForInstalerAndPluginUpdates();
+            timerPluginAndInstallerUpdates.Tick += (sender, e) => CheckForInstallerAndPluginUpdates();
             timerUpdateRssAndLogin.Tick += (sender, e) =>
             {
                 RefreshNews();
@@ -67,7 +67,7 @@ namespace LorlaDor
             }
         }
 
-        public void CheckForInstalerAndPluginUpdates()
+        public void CheckForInstallerAndPluginUpdates()
         {
             InstalatorController.CheckForInstallerUpdatesAndInstallThem(true);
         }

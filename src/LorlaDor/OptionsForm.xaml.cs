@@ -54,7 +54,7 @@ namespace LorlaDor
             AppModel.Options.SaveValuesToRegistry();
             Hide();
             AppModel.mainWindow.RefreshLoginInfo();
-            AppModel.mainWindow.CheckForInstalerAndPluginUpdates();
+            AppModel.mainWindow.CheckForInstallerAndPluginUpdates();
 
         }
 

@@ -7,13 +7,13 @@ namespace LorlaDor
     {
         public static DateTime lastPluginUpdateTimeUTC = DateTime.MinValue;
 
-        public bool wasPerformedGameAutotart = false;
+        public bool wasPerformedGameAutostart = false;
         public string playUpdateButtonMode = "";
 
         public StatusOptions status { get; set; }
         public bool isLoggedIn { get; set; }
 
-        public int downoadInstaller_status = 0;
+        public int downloadInstaller_status = 0;
         public bool online { get; set; } = false;
 
         public double processProgress = 0;
@@ -77,7 +77,7 @@ namespace LorlaDor
             }
         }
 
-        public static string clearVersison(string version)
+        public static string clearVersion(string version)
         {
             return System.Text.RegularExpressions.Regex.Replace(version, "[^0-9\\.]", "");
         }

@@ -61,8 +61,8 @@ namespace LorlaDor
         public bool autodetectPathsOnFirstRun = true;
 
         static int oneSecond_ms = 1000;
-        static int oneMunute_ms = oneSecond_ms * 60;
-        static int oneHour_ms = oneMunute_ms * 60;
+        static int oneMinute_ms = oneSecond_ms * 60;
+        static int oneHour_ms = oneMinute_ms * 60;
 
         public static int timerUpdateNewImages_ms =  oneHour_ms * 4;
         public static int timerUpdateRssAndLogin_ms = oneHour_ms * 4;

@@ -75,7 +75,7 @@ namespace LorlaDor
             return null;
         }
 
-        public static string DetectLauncherPathlPath()
+        public static string DetectLauncherPath()
         {
             var res = "";
             var wPath = DetectInstallPath(PluginType.none);
@@ -97,7 +97,7 @@ namespace LorlaDor
             }
             else
             {
-                return DetectLauncherPathlPath();
+                return DetectLauncherPath();
             }
         }
 
@@ -201,7 +201,7 @@ namespace LorlaDor
             {
                 if (line.Contains("## Version:"))
                 {
-                    return StateModel.clearVersison(line.Replace("## Version:", "").Trim());
+                    return StateModel.clearVersion(line.Replace("## Version:", "").Trim());
                 }
             }
             return "none";
@@ -240,14 +240,14 @@ namespace LorlaDor
                         }
                         else
                         {
-                            if (!JWPF.HasArgument("-autostart") && !AppModel.State.wasPerformedGameAutotart
+                            if (!JWPF.HasArgument("-autostart") && !AppModel.State.wasPerformedGameAutostart
                                 && AppModel.Options.aupdate)
                             {
                                 AppModel.State.Set("status", StateModel.StatusOptions.StartingTheGame, 5000);
                                 WOWController.LaunchGame();
                                 AppModel.State.Set("status", StateModel.StatusOptions.Idle);
                             }
-                            AppModel.State.wasPerformedGameAutotart = true;
+                            AppModel.State.wasPerformedGameAutostart = true;
                             AppModel.State.Set("status", StateModel.StatusOptions.Idle);
                         }
                     }).Start();
@@ -372,7 +372,7 @@ namespace LorlaDor
             return false;
         }
 
-        public static void RunDownloadAndInstallPluginProcess(bool manulRun, PluginType pluginType)
+        public static void RunDownloadAndInstallPluginProcess(bool manualRun, PluginType pluginType)
         {
             if (AppModel.State.status == StateModel.StatusOptions.Idle)
             {
@@ -381,7 +381,7 @@ namespace LorlaDor
                 if (!System.IO.Directory.Exists(GetOrDetectInstallPath(pluginType == PluginType.retail || pluginType == PluginType.both 
                     ? PluginType.retail : PluginType.classic)))
                 {
-                    if (manulRun)
+                    if (manualRun)
                     {
                         new System.Threading.Thread(() =>
                         {

@@ -32,8 +32,8 @@ namespace LorlaDor.Tests
 
                 Assert.True(result.Success);
                 var versions = result.Value1.Split('\n')[0].Split('|');
-                Assert.Equal("1.5.1", StateModel.clearVersison(versions[1]));
-                Assert.Equal("2.0.3", StateModel.clearVersison(versions[2]));
+                Assert.Equal("1.5.1", StateModel.clearVersion(versions[1]));
+                Assert.Equal("2.0.3", StateModel.clearVersion(versions[2]));
                 Assert.Equal("Fixed quests\nNew guides", result.Value1.Split(new char[] { '\n' }, 2)[1]);
             }
         }

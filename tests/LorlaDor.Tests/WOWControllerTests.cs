@@ -28,7 +28,7 @@ namespace LorlaDor.Tests
                 SetValue(WOWController.x86_INSTALL_PATH, "InstallPath", @"C:\Games\World of Warcraft\_retail_\");
                 Assert.Equal(@"C:\Games\World of Warcraft\_retail_", WOWController.DetectInstallPath(WOWController.PluginType.retail));
                 Assert.Equal(@"C:\Games\World of Warcraft\_classic_", WOWController.DetectInstallPath(WOWController.PluginType.classic));
-                Assert.Equal(@"C:\Games\World of Warcraft\World of Warcraft Launcher.exe", WOWController.DetectLauncherPathlPath());
+                Assert.Equal(@"C:\Games\World of Warcraft\World of Warcraft Launcher.exe", WOWController.DetectLauncherPath());
 
                 Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Blizzard Entertainment");
                 SetValue(WOWController.alt_x86_INSTALL_PATH, "InstallLocation", @"D:\World of Warcraft");
@@ -36,7 +36,7 @@ namespace LorlaDor.Tests
 
                 Registry.LocalMachine.DeleteSubKeyTree(WOWController.alt_x86_INSTALL_PATH);
                 Assert.Null(WOWController.DetectInstallPath(WOWController.PluginType.retail));
-                Assert.Equal("", WOWController.DetectLauncherPathlPath());
+                Assert.Equal("", WOWController.DetectLauncherPath());
             }
             finally
             {
