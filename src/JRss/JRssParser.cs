@@ -29,14 +29,14 @@ namespace JRss
 
                     var item= xNodeC;
 
-                    XmlNode node1 = item["title"];
-                    XmlNode node2 = item["link"];
-                    XmlElement node3 = item["pubDate"];
+                    XmlNode titleNode = item["title"];
+                    XmlNode linkNode = item["link"];
+                    XmlElement pubDateNode = item["pubDate"];
 
                     Dictionary<string, string> newDic=new Dictionary<string, string>();
-                    newDic["Title"] = node1?.InnerText ?? "";
-                    newDic["Link"] = node2?.InnerText ?? "";
-                    var date = node3?.InnerText ?? "";
+                    newDic["Title"] = titleNode?.InnerText ?? "";
+                    newDic["Link"] = linkNode?.InnerText ?? "";
+                    var date = pubDateNode?.InnerText ?? "";
                     if (date.Contains(":")) {
                         date = Regex.Replace(date, @"\:.*?$", "");
                         date = date.Remove(date.Length - 2, 2);  // Remove last two characters

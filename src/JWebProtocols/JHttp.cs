@@ -56,8 +56,8 @@ namespace JWebProtocols
             return result;
         }
 
-        public delegate void UploadProgress(double progressPercentage);
-        public static Result<bool, WebClient> DownloadFileAsync(string url, UploadProgress onProgress, UploadValuesCompletedEventHandler onCompleted, string savePath)
+        public delegate void DownloadProgress(double progressPercentage);
+        public static Result<bool, WebClient> DownloadFileAsync(string url, DownloadProgress onProgress, UploadValuesCompletedEventHandler onCompleted, string savePath)
         {
             return DownloadFileAsync(url,onProgress, onCompleted, savePath, new System.Collections.Specialized.NameValueCollection());
         }
@@ -94,7 +94,7 @@ namespace JWebProtocols
         }
 
 
-        public static Result<bool, WebClient> DownloadFileAsync(string url, UploadProgress onProgress, UploadValuesCompletedEventHandler onCompleted, string savePath, System.Collections.Specialized.NameValueCollection postParams)
+        public static Result<bool, WebClient> DownloadFileAsync(string url, DownloadProgress onProgress, UploadValuesCompletedEventHandler onCompleted, string savePath, System.Collections.Specialized.NameValueCollection postParams)
         {
             Result<bool, WebClient> result = new Result<bool, WebClient>();
 

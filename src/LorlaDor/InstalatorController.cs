@@ -75,12 +75,12 @@ namespace LorlaDor
                 System.Windows.Forms.MenuItem mi = new System.Windows.Forms.MenuItem();
 
                 mi.Text = "Show LorlaDor";
-                mi.Click += new EventHandler(mi_Click);
+                mi.Click += new EventHandler(showMenuItem_Click);
                 cm.MenuItems.Add(mi);
 
                 mi = new System.Windows.Forms.MenuItem();
                 mi.Text = "Exit";
-                mi.Click += new EventHandler(mi_Click1);
+                mi.Click += new EventHandler(exitMenuItem_Click);
                 cm.MenuItems.Add(mi);
 
                 notifyIcon.ContextMenu = cm;
@@ -101,12 +101,12 @@ namespace LorlaDor
             JLog.LogToFile("Finished InstalatorController->OnAppStart");
         }
 
-        static void mi_Click1(object sender, EventArgs e)
+        static void exitMenuItem_Click(object sender, EventArgs e)
         {
             ExitApplication();
         }
 
-        static void mi_Click(object sender, EventArgs e)
+        static void showMenuItem_Click(object sender, EventArgs e)
         {
             RestoreMainWindow();
         }

@@ -36,7 +36,7 @@ namespace LorlaDor
             }
 
 
-            public static Color ColorGradient(double normalizedDirection)
+            public static Color ColorGradient(double normalizedPosition)
             {
                 var gradientColorList = new List<Color>() {Colors.Red, Colors.Orange, Colors.Green, Colors.Green};
 
@@ -55,11 +55,11 @@ namespace LorlaDor
                     var start = range.Key;
                     var end = range.Value;
 
-                    if (normalizedDirection>=start && normalizedDirection<=end)
+                    if (normalizedPosition>=start && normalizedPosition<=end)
                     {
                         startColor = gradientColorList[k];
                         endColor = gradientColorList[k + 1];
-                        n = (normalizedDirection - start) / (end - start);
+                        n = (normalizedPosition - start) / (end - start);
                     }
 
                     k++;

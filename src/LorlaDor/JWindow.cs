@@ -19,10 +19,10 @@ namespace LorlaDor
         {
             try
             {
-                TextBlock tempDesc = (TextBlock)this.FindName("textTitle");
-                if (tempDesc != null)
+                TextBlock titleText = (TextBlock)this.FindName("textTitle");
+                if (titleText != null)
                 {
-                    Title = tempDesc.Text;
+                    Title = titleText.Text;
                 }
             }
             catch (Exception ex)

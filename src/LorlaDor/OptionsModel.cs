@@ -24,7 +24,7 @@ namespace LorlaDor
         
         public bool firstTime { get; set; }
 
-        //Ignored a role during operations
+        //editions left out of checks and updates
         public bool ignoreRetail { get; set; }
         public bool ignoreClassic { get; set; }
 

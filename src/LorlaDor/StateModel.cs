@@ -47,13 +47,13 @@ namespace LorlaDor
             {
                 if (status == StatusOptions.Idle)
                 {
-                    string stmp = (isLoggedIn ? AppModel.StaticConfig.loggedInText : AppModel.StaticConfig.trialUserText);
+                    string statusText = (isLoggedIn ? AppModel.StaticConfig.loggedInText : AppModel.StaticConfig.trialUserText);
 
                     if (!online)
                     {
-                        stmp = stmp + " " + StaticConfigModel.offlineText;
+                        statusText = statusText + " " + StaticConfigModel.offlineText;
                     }
-                    return stmp;
+                    return statusText;
                 }
                 else
                 {

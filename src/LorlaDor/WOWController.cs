@@ -130,11 +130,11 @@ namespace LorlaDor
             
             if (!string.IsNullOrEmpty(wPath))
             {
-                var wow = wPath.Trim('\\') + "\\WTF";
-                if (System.IO.Directory.Exists(wow))
+                var wtfPath = wPath.Trim('\\') + "\\WTF";
+                if (System.IO.Directory.Exists(wtfPath))
                 {
-                    JIO.SearchAndDeleteFiles(wow, "DugisGuideViewerZ\\.lua");
-                    JIO.SearchAndDeleteFiles(wow, "DugisGuideViewerZ\\.lua\\.bak");
+                    JIO.SearchAndDeleteFiles(wtfPath, "DugisGuideViewerZ\\.lua");
+                    JIO.SearchAndDeleteFiles(wtfPath, "DugisGuideViewerZ\\.lua\\.bak");
                     JMessageBox.Show(AppModel.StaticConfig.RepairSuccess);
                 }
                 else
