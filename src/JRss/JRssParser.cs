@@ -23,11 +23,9 @@ namespace JRss
             foreach (XmlNode xNode in xmlDoc.DocumentElement.ChildNodes)
             {
                 if (xNode.Name != "channel") continue;
-                foreach (XmlNode xNodeC in xNode.ChildNodes)
+                foreach (XmlNode item in xNode.ChildNodes)
                 {
-                    if (xNodeC.Name != "item") continue;
-
-                    var item= xNodeC;
+                    if (item.Name != "item") continue;
 
                     XmlNode titleNode = item["title"];
                     XmlNode linkNode = item["link"];

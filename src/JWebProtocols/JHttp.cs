@@ -41,7 +41,7 @@ namespace JWebProtocols
             }
             catch (WebException ex)
             {
-                result.AddIssue("" + ex.Message);
+                result.AddIssue(ex.Message);
                 if (ex.Response != null)
                 {
                     StreamReader r = new StreamReader(ex.Response.GetResponseStream());
@@ -50,7 +50,7 @@ namespace JWebProtocols
             }
             catch (Exception ex)
             {
-                result.AddIssue("" + ex.Message);
+                result.AddIssue(ex.Message);
             }
 
             return result;
@@ -78,7 +78,7 @@ namespace JWebProtocols
             }
             catch (WebException ex)
             {
-                result.AddIssue("" + ex.Message);
+                result.AddIssue(ex.Message);
                 if (ex.Response != null)
                 {
                     StreamReader r = new StreamReader(ex.Response.GetResponseStream());
@@ -87,7 +87,7 @@ namespace JWebProtocols
             }
             catch (Exception ex)
             {
-                result.AddIssue("" + ex.Message);
+                result.AddIssue(ex.Message);
             }
 
             return result;
@@ -147,7 +147,7 @@ namespace JWebProtocols
             }
             catch (WebException ex)
             {
-                result.AddIssue("" + ex.Message);
+                result.AddIssue(ex.Message);
                 if (ex.Response != null)
                 {
                     StreamReader r = new StreamReader(ex.Response.GetResponseStream());
@@ -156,7 +156,7 @@ namespace JWebProtocols
             }
             catch (Exception ex)
             {
-                result.AddIssue("" + ex.Message);
+                result.AddIssue(ex.Message);
             }
           
             return result;

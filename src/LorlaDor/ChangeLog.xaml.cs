@@ -15,7 +15,7 @@ namespace LorlaDor
         {
             InitializeComponent();
             
-            var response=(JHttp.GetPage(AppModel.StaticConfig.GET_CHANGELOG,5000));
+            var response=JHttp.GetPage(AppModel.StaticConfig.GET_CHANGELOG,5000);
 
             textLog.Document.Blocks.Clear();
 

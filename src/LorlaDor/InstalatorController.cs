@@ -75,12 +75,12 @@ namespace LorlaDor
                 System.Windows.Forms.MenuItem mi = new System.Windows.Forms.MenuItem();
 
                 mi.Text = "Show LorlaDor";
-                mi.Click += new EventHandler(showMenuItem_Click);
+                mi.Click += showMenuItem_Click;
                 cm.MenuItems.Add(mi);
 
                 mi = new System.Windows.Forms.MenuItem();
                 mi.Text = "Exit";
-                mi.Click += new EventHandler(exitMenuItem_Click);
+                mi.Click += exitMenuItem_Click;
                 cm.MenuItems.Add(mi);
 
                 notifyIcon.ContextMenu = cm;

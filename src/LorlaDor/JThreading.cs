@@ -8,7 +8,7 @@ namespace LorlaDor
         //run from dispatching thread (effective for form changing variables)
         public static void StartSafeThread(JWindow window, System.Threading.ThreadStart start)
         {
-            window.Dispatcher.BeginInvoke(new System.Threading.ThreadStart(start.Invoke));
+            window.Dispatcher.BeginInvoke(start);
         }
     }
 }

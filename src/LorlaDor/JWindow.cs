@@ -56,8 +56,7 @@ namespace LorlaDor
         }
         public IntPtr GetHWND() {
             WindowInteropHelper wih = new WindowInteropHelper(this);
-            IntPtr hndl = wih.Handle;
-            return hndl;
+            return wih.Handle;
         }
     }
 }

@@ -146,14 +146,12 @@ namespace LorlaDor
         public static bool IsPathValid(string wowRootPath)
         {
             string path = wowRootPath.Trim(new char[] { '\\' }) + @"\Interface\AddOns\";
-            bool ans = (wowRootPath.Trim() == "" || Directory.Exists(path));
-            return ans;
+            return wowRootPath.Trim() == "" || Directory.Exists(path);
         }
         public static bool IsPathValid(WOWController.PluginType pluginType)
         {
             string path = WOWController.GetOrDetectInstallPath(pluginType).Trim(new char[] { '\\' }) + @"\Interface\AddOns\";
-            bool ans = Directory.Exists(path);
-            return ans;
+            return Directory.Exists(path);
         }
 
         #region ======HANDLING INVALID PATH==============

@@ -155,9 +155,7 @@ namespace LorlaDor
                 return AppModel.StaticConfig.ignoredVersionText;
             }
 
-            string value = AppController.getVersion(AppModel.StaticConfig.NEW_GUIDE_VER, "plugin", "none");
-
-            return value;
+            return AppController.getVersion(AppModel.StaticConfig.NEW_GUIDE_VER, "plugin", "none");
         }
         public static string getNewVersionClassic()
         {
@@ -167,9 +165,7 @@ namespace LorlaDor
                 return AppModel.StaticConfig.ignoredVersionText;
             }
 
-            string value = AppController.getVersion(AppModel.StaticConfig.NEW_GUIDE_VER, "pluginClassic", "none");
-
-            return value;
+            return AppController.getVersion(AppModel.StaticConfig.NEW_GUIDE_VER, "pluginClassic", "none");
         }
 
         public static string currentVersion(PluginType pluginType)
