@@ -47,7 +47,7 @@ namespace LorlaDor
                 {
                     directoryInfo.Delete(true);
                 }
-                catch (Exception ex) { }
+                catch (Exception) { }
             }
         }
 

@@ -54,7 +54,7 @@ namespace LorlaDor
             {
                 rk.DeleteValue(keyValueName);
             }
-            catch(Exception ex) { }
+            catch(Exception) { }
             rk.Close();
         }
     }

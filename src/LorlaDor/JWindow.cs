@@ -25,7 +25,7 @@ namespace LorlaDor
                     Title = titleText.Text;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
         }

@@ -196,7 +196,7 @@ namespace LorlaDor
         }
 
         #endregion
-        public void UpdateTheme()
+        public new void UpdateTheme()
         {
             base.UpdateTheme();
             ValidatePaths();
