@@ -310,15 +310,15 @@ namespace LorlaDor
                     string path = wPath.Trim('\\') + "\\Interface\\AddOns";
 
                     ZipFile zf = ZipFile.Read(zipFilePath);
-                    double extractedInfoProgress = 0;            
-                    foreach (ZipEntry entr in zf)
+                    double extractedEntries = 0;            
+                    foreach (ZipEntry entry in zf)
                     {
                         try
                         {
-                            var filePath = path + "\\" + entr.FileName.Replace("/", "\\");
+                            var filePath = path + "\\" + entry.FileName.Replace("/", "\\");
 
-                            entr.Extract(path, ExtractExistingFileAction.OverwriteSilently);
-                            AppModel.State.processProgress = 100 * (extractedInfoProgress++ / zf.Count);
+                            entry.Extract(path, ExtractExistingFileAction.OverwriteSilently);
+                            AppModel.State.processProgress = 100 * (extractedEntries++ / zf.Count);
 
                             if (File.Exists(filePath))
                             {
